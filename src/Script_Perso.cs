@@ -230,17 +230,17 @@ public class Script_Perso : MonoBehaviour
 		// UPDATE BEHAVIOUR
 		if (!InCar)
 		{
-			// Wraps the player across a 10000-unit world: x below -5000 jumps +10000, z above 5000
-			// jumps -10000. Only these two edges wrap.
+			// Wraps the player across a 10000-unit world at all four edges: past ±5000 on x or z it
+			// jumps 10000 back the other way.
 			if (transform.position.x < -5000)
 				transform.position += Vector3.right * 10000;
 			if (transform.position.z > 5000)
 				transform.position -= Vector3.forward * 10000;
 			
-			if (transform.position.x < -5000)
-				transform.position += Vector3.right * 10000;
-			if (transform.position.z > 5000)
-				transform.position -= Vector3.forward * 10000;
+			if (transform.position.x > 5000)
+				transform.position -= Vector3.right * 10000;
+			if (transform.position.z < -5000)
+				transform.position += Vector3.forward * 10000;
 			
 			Blob.renderer.enabled = true;
 			MoveVector = Vector3.zero;

@@ -52,16 +52,16 @@ public class Script_Voiture : MonoBehaviour
     void Update()
     {
         // Wraps the car to the opposite edge when it leaves the square: x below -5000 moves
-        // +10000, z above 5000 moves -10000.
+        // +10000, z above 5000 moves -10000, x above 5000 moves -10000, z below -5000 moves +10000.
         if (transform.position.x < -5000)
             transform.position += Vector3.right * 10000;
         if (transform.position.z > 5000)
             transform.position -= Vector3.forward * 10000;
 
-        if (transform.position.x < -5000)
-            transform.position += Vector3.right * 10000;
-        if (transform.position.z > 5000)
-            transform.position -= Vector3.forward * 10000;
+        if (transform.position.x > 5000)
+            transform.position -= Vector3.right * 10000;
+        if (transform.position.z < -5000)
+            transform.position += Vector3.forward * 10000;
 
         //ADD DUST
         Grounded = false;
