@@ -39,20 +39,22 @@ static class Play
 
 	public static string Jump (int id) { return id == 1 ? "Space" : "A_" + id; }
 
-	// Walks the player to the car's side and takes a seat.
-	public static void Board (Script_Perso p, Transform car)
+	// Walks the player to the car's side (its left front, the driver's seat, unless told) and
+	// takes a seat; gives the status of that frame.
+	public static string Board (Script_Perso p, Transform car, float side = -2, float back = 0)
 	{
 		car.rigidbody.velocity = Vector3.zero;
-		Put (p, car.position - car.right * 2f);
+		Put (p, car.position + car.right * side - car.forward * back);
 		Game.Run ("2");
-		Game.Run ("1 " + Jump (p.PersoID));
+		string status = Game.Run ("1 " + Jump (p.PersoID));
 		Game.Run ("1");
+		return status;
 	}
 
 	// A car standing still on open ground, away from the players.
-	public static Transform Car (Vector3 at)
+	public static Transform Car (Vector3 at, int index = 1)
 	{
-		Transform car = World.Cars[1];
+		Transform car = World.Cars[index];
 		car.position = at;
 		car.rotation = Quaternion.identity;
 		car.rigidbody.velocity = Vector3.zero;
