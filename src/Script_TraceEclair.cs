@@ -153,25 +153,29 @@ public class Script_TraceEclair : MonoBehaviour
         eclairFini = true;
         if(isExplose)
         {
-            // Only with isExplose; checks which of Perso1 and Perso2 lies within 25 units of the
-            // end point.
+            // Only with isExplose; teleports the one of Perso1 and Perso2 that lies within 25 units
+            // of the end point, a random one when both do.
             if (Vector3.Distance(transform.position,GameObject.Find("Perso1").transform.position)<25f 
                 && Vector3.Distance(transform.position,GameObject.Find("Perso2").transform.position) < 25f)
             {
                 if(UnityEngine.Random.Range(0f,2f)>1f)
                 {
+                    GameObject.Find("Perso1").GetComponent<Script_Perso>().Teleport();
                 }
                 else
                 {
+                    GameObject.Find("Perso2").GetComponent<Script_Perso>().Teleport();
                 }
             }
             else
             {
                 if(Vector3.Distance(transform.position,GameObject.Find("Perso1").transform.position)<25f)
                 {
+                    GameObject.Find("Perso1").GetComponent<Script_Perso>().Teleport();
                 }
                 else if (Vector3.Distance(transform.position, GameObject.Find("Perso2").transform.position) < 25f)
                 {
+                    GameObject.Find("Perso2").GetComponent<Script_Perso>().Teleport();
                 }
             }
             
