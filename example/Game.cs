@@ -10,7 +10,7 @@ using UnityEngine;
 public static class Game
 {
 	public const float FrameTime = 1f / 30f;
-	public static readonly string[] Clips = { "Anim_Idle", "Anim_Walk", "Anim_Run", "Anim_Fall", "Anim_JumpStart", "Anim_DriveForward", "Anim_DriveLeft", "Anim_DriveRight", "Anim_DrivePassenger" };
+	static readonly string[] Clips = { "Anim_Idle", "Anim_Walk", "Anim_Run", "Anim_Fall", "Anim_JumpStart", "Anim_DriveForward", "Anim_DriveLeft", "Anim_DriveRight", "Anim_DrivePassenger" };
 	static readonly string[] Effects = { "DoorOpen", "DoorClose", "Demarrage", "Beltclick", "ImpactCar", "Klaxon", "Thunder" };
 
 	public static void Main ()

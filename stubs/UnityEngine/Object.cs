@@ -70,7 +70,7 @@ namespace UnityEngine
 			bool script = from is MonoBehaviour;
 			for (Type type = from.GetType (); type != typeof (Component); type = type.BaseType)
 				foreach (FieldInfo f in type.GetFields (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if ((f.IsPublic || !script) && !f.IsNotSerialized)
+					if ((f.IsPublic || !script) && !f.IsDefined (typeof (NonSerializedAttribute), false))
 						f.SetValue (to, Map (f.GetValue (from), map));
 		}
 
@@ -253,7 +253,6 @@ namespace UnityEngine
 			Moved ();
 		}
 
-		public int childCount { get { return children.Count; } }
 		public Transform GetChild (int index) { return children[index]; }
 
 		public Vector3 TransformPoint (Vector3 p)

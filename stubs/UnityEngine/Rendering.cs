@@ -51,7 +51,6 @@ namespace UnityEngine
 		public void SetColor (string property, Color value) { values[property] = value; }
 		public Color GetColor (string property) { return Get<Color> (property); }
 		public void SetVector (string property, Vector3 value) { values[property] = value; }
-		public Vector3 GetVector (string property) { return Get<Vector3> (property); }
 	}
 
 	public class Mesh : Object
@@ -172,7 +171,7 @@ namespace UnityEngine
 
 	public class AnimationCurve
 	{
-		public Keyframe[] keys;
+		readonly Keyframe[] keys;
 		public AnimationCurve (params Keyframe[] keys) { this.keys = keys; }
 
 		// The value between its keys, flat past the ends.
