@@ -106,8 +106,9 @@ public class CarTests
 		Assert.Equal (1f, engine.volume);
 		Assert.Equal (0.12f, throttle.volume, 3);
 		Assert.Equal (1.3f, throttle.pitch, 3);
-		Game.Run ("60 W");
+		Game.Run ("60 W R_YAxis_1=-1");
 		Assert.InRange (car.rigidbody.velocity.magnitude, 15, V.MaxSpeed + 0.01f);
+		Assert.Equal (345f, p.CameraAngZ);
 
 		Game.Run ("2 W D");
 		Assert.True (car.rigidbody.angularVelocity.y > 0 && p.anim.IsPlaying ("Anim_DriveRight"));
