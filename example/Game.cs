@@ -142,7 +142,9 @@ public static class Game
 		sparks.AddComponent<CleanParticle> ();
 		GameObject trace = Node ("Trace", null);
 		trace.AddComponent<Script_TraceEclair> ().prefabeParticulesFoudre = Prefab (sparks);
-		trace.AddComponent<TrailRenderer> ();
+		TrailRenderer trail = trace.AddComponent<TrailRenderer> ();
+		trail.time = 0.5f;
+		trail.autodestruct = true;
 		GameObject eclair = Node ("Eclair", null);
 		eclair.AddComponent<Script_Eclair> ().traceur = Prefab (trace);
 

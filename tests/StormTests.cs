@@ -86,7 +86,7 @@ public class StormTests
 	}
 
 	[Fact]
-	public void TracesRunTheirPathBranchAndLeaveSparksOnTheGround ()
+	public void TracesRunTheirPathBranchLeaveSparksOnTheGroundAndFade ()
 	{
 		Start ();
 		Vector3 at = Open () + Vector3.right * 20;
@@ -99,7 +99,13 @@ public class StormTests
 		CleanParticle[] sparks = Object.FindObjectsOfType<CleanParticle> ();
 		Assert.NotEmpty (sparks);
 		Assert.All (sparks, s => Assert.Equal (at.y, s.transform.position.y, 3));
-		Game.Run ("15");
+		Vector3 end = trace.transform.position;
+		int fade = (int)(trace.GetComponent<TrailRenderer> ().time / Game.FrameTime);
+		Game.Run ((fade - 1).ToString ());
+		Assert.True (trace);
+		Assert.Equal (end, trace.transform.position);
+		Game.Run ("2");
+		Assert.False (trace);
 		Assert.All (sparks, s => Assert.False (s));
 	}
 

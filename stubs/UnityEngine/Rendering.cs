@@ -125,6 +125,23 @@ namespace UnityEngine
 	public class TrailRenderer : Renderer
 	{
 		public float startWidth, endWidth;
+		public float time = 5f;
+		public bool autodestruct;
+		[NonSerialized] Vector3 lastPosition;
+		[NonSerialized] float stillSince = Time.time;
+
+		// Its points fade after time seconds: an autodestruct trail's object is destroyed, with
+		// its children, once it has not moved for that long.
+		internal void Fade ()
+		{
+			if (transform.position != lastPosition)
+			{
+				lastPosition = transform.position;
+				stillSince = Time.time;
+			}
+			else if (autodestruct && Time.time - stillSince >= time)
+				Destroy (gameObject);
+		}
 	}
 
 	public class ParticleSystem : Component

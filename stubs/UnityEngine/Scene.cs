@@ -59,7 +59,7 @@ namespace UnityEngine
 		}
 
 		// Runs one frame: Start on each behaviour not yet started, the physics step, Update,
-		// LateUpdate, then the destroyed objects leave.
+		// LateUpdate, the trails' fading, then the destroyed objects leave.
 		public static void RunFrame (float deltaTime)
 		{
 			Time.deltaTime = deltaTime;
@@ -77,6 +77,8 @@ namespace UnityEngine
 				Call (b, "Update");
 			foreach (MonoBehaviour b in Behaviours ().ToList ())
 				Call (b, "LateUpdate");
+			foreach (TrailRenderer trail in objects.SelectMany (o => o.components.OfType<TrailRenderer> ()))
+				trail.Fade ();
 			foreach (GameObject go in doomed)
 			{
 				Remove (go);
