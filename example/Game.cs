@@ -132,6 +132,8 @@ public static class Game
 	public static void Build (int seed)
 	{
 		Scene.Clear ();
+		// The physics steps once a frame, so the fixed timestep is the frame's.
+		Time.fixedDeltaTime = FrameTime;
 		UnityEngine.Random.seed = seed;
 		Sound.Manager = null;
 

@@ -9,10 +9,10 @@ public class CarFouScript : MonoBehaviour
 	
 	}
 	
-	// Update is called once per frame
-	void    Update ()
+	// FixedUpdate is called once per physics step
+	void    FixedUpdate ()
 	{
-        // Pushes the body forward along its facing every frame, so the push depends on frame rate.
+        // Pushes the body forward along its facing every physics step.
         rigidbody.AddForce(transform.forward * 5.0f);
 	}
 }

@@ -223,8 +223,7 @@ public class Script_Controller : MonoBehaviour
             props[i].SetColor("_DayColor", DayAmbient.Evaluate(DayTime));
         }
 
-        // Compares the gradient to a float, which never returns true, so fog stays off.
-        RenderSettings.fog = Fog.Equals(DayTime);
+        RenderSettings.fogColor = Fog.Evaluate(DayTime);
 
         // Eclair
         if (OrageBlink == 0)

@@ -53,12 +53,10 @@ public class Script_DialoguesManager : MonoBehaviour {
 			"If you come across my grandpa, ",
 			"tell him that I miss him, ok?"},new bool[]{false,true});
 
-		// new bool[3] gives three false flags, unlike the other multi-fragment sentences, which
-		// end with true.
 		AddDialogue(new string[]{
 			"Believe me or not, ",
 			"but I too was an astronaut ",
-			"when I was young"},new bool[3]);
+			"when I was young"},new bool[]{false,false,true});
 
 		AddDialogue(new string[]{
 			"Who would have thought that such beautiful plants ",

@@ -146,8 +146,7 @@ public class Script_Ground : MonoBehaviour {
 				if(Physics.Raycast(ray2,out rayH2,2000))
 				{
 					Cars.Add((Transform)Instantiate(Car));
-					// Placed from rayH, the house hit, not from rayH2.
-					Cars[Cars.Count-1].position = rayH.point + Vector3.up*15f;
+					Cars[Cars.Count-1].position = rayH2.point + Vector3.up*15f;
 					Cars[Cars.Count-1].RotateAround(Cars[Cars.Count-1].position,Vector3.up,Random.Range(0,360f));
 				}
 			}
@@ -170,13 +169,12 @@ public class Script_Ground : MonoBehaviour {
 					{
 						tmp.position = rayH.point;
 						Mesh rockMesh = tmp.GetComponent<MeshFilter>().mesh;
-						for(int i3 = 0;i3<rockMesh.vertices.Length;i3++)
+						Vector3[] rockVertices = rockMesh.vertices;
+						for(int i3 = 0;i3<rockVertices.Length;i3++)
 						{
-							// Indexes the ground mesh's normals with rock vertex indices, and
-							// changes a copy of vertices, which is then dropped.
-							rockMesh.vertices[i3]+=Random.Range(3f,2000f)*mesh.normals[i3];
+							rockVertices[i3]+=Random.Range(3f,2000f)*rockMesh.normals[i3];
 						}
-						tmp.GetComponent<MeshFilter>().mesh.vertices = rockMesh.vertices;
+						tmp.GetComponent<MeshFilter>().mesh.vertices = rockVertices;
 						tmp.gameObject.AddComponent<MeshCollider>();
 						tmp.GetComponent<MeshCollider>().sharedMesh = rockMesh;
 						tmp.rotation = Quaternion.Euler(Random.insideUnitSphere*360);

@@ -255,7 +255,7 @@ public class Script_Perso : MonoBehaviour
 			
 			// Horizontal speed is replaced each frame while vertical velocity is kept, so gravity
 			// and jumps still act.
-			rigidbody.velocity = MoveVector * Time.deltaTime * 100 + new Vector3 (0, rigidbody.velocity.y, 0);
+			rigidbody.velocity = MoveVector * Time.fixedDeltaTime * 100 + new Vector3 (0, rigidbody.velocity.y, 0);
 			
 			// SLIDE TO FINAL DIR
 			if (MoveVector != Vector3.zero)

@@ -50,6 +50,13 @@ public class OnFootTests
 		Assert.True (p.anim.IsPlaying ("Anim_Idle"));
 		Assert.Equal (0f, p.audio.volume);
 		Assert.False (p.dust.enableEmission);
+
+		// At twice the frame rate a second's walk goes as far.
+		Vector3 from = p.transform.position;
+		Input.SetKey (KeyCode.W);
+		for (int frame = 0; frame < 60; frame++)
+			Scene.RunFrame (Game.FrameTime / 2);
+		Assert.InRange ((p.transform.position - from).magnitude, 1.5f, 1.7f);
 	}
 
 	[Fact]

@@ -101,7 +101,16 @@ public class StartTests
 		Assert.Equal (ground.Houses.Count - 2, UnityEngine.Object.FindObjectsOfType<Script_NPC> ().Length);
 		Assert.InRange (ground.Cars.Count, 1 + 20 + 40, 1 + 30 + 50);
 		Assert.Equal (3000, UnityEngine.Object.FindObjectsOfType<MeshFilter> ().Count (c => c.name == "Rock(Clone)"));
-		Assert.InRange (UnityEngine.Object.FindObjectsOfType<MeshCollider> ().Count (c => c.name == "Rock(Clone)"), 2800, 3000);
+		var rocks = UnityEngine.Object.FindObjectsOfType<MeshCollider> ().Where (c => c.name == "Rock(Clone)").ToList ();
+		Assert.InRange (rocks.Count, 2800, 3000);
+		// Each rock's vertices are pushed out along its normals.
+		Mesh rock = ground.Rock.GetComponent<MeshFilter> ().sharedMesh;
+		Vector3[] shape = rock.vertices, normals = rock.normals;
+		Assert.All (rocks, c =>
+		{
+			Vector3[] pushed = c.sharedMesh.vertices;
+			Assert.All (Enumerable.Range (0, shape.Length), i => Assert.InRange (Vector3.Dot (pushed[i] - shape[i], normals[i]), 3, 2000));
+		});
 		Assert.InRange (Vector3.Distance (C.Perso1.position, C.Perso2.position), 1.9f, 10.1f);
 
 		Vector3 middle = (C.Perso1.position + C.Perso2.position) / 2;

@@ -58,8 +58,8 @@ namespace UnityEngine
 				doomed.Add (t.gameObject);
 		}
 
-		// Runs one frame: Start on each behaviour not yet started, the physics step, Update,
-		// LateUpdate, the trails' fading, then the destroyed objects leave.
+		// Runs one frame: Start on each behaviour not yet started, FixedUpdate and the physics step,
+		// Update, LateUpdate, the trails' fading, then the destroyed objects leave.
 		public static void RunFrame (float deltaTime)
 		{
 			Time.deltaTime = deltaTime;
@@ -72,6 +72,8 @@ namespace UnityEngine
 					b.started = true;
 					Call (b, "Start");
 				}
+			foreach (MonoBehaviour b in Behaviours ().ToList ())
+				Call (b, "FixedUpdate");
 			Physics.Step (deltaTime);
 			foreach (MonoBehaviour b in Behaviours ().ToList ())
 				Call (b, "Update");
@@ -123,6 +125,7 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime { get; internal set; }
+		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float time { get; internal set; }
 	}
 
@@ -171,7 +174,7 @@ namespace UnityEngine
 
 	public static class RenderSettings
 	{
-		public static bool fog { get; set; }
+		public static Color fogColor { get; set; }
 	}
 
 	public static class Debug
