@@ -45,10 +45,10 @@ public class Script_Ground : MonoBehaviour {
 		GetComponent<MeshFilter>().mesh.RecalculateBounds();
 
 
-		bool bob = false;
+		bool housePlaced = false;
 		// Retries until a downward ray hits something, so the starting house always exists; with
 		// nothing to hit this never returns.
-		while(!bob)
+		while(!housePlaced)
 		{
 			Ray ray = new Ray(new Vector3(Random.Range(-2000f,2000f),4000,Random.Range(-2000f,2000f))+Vector3.up*1000,-Vector3.up);
 			RaycastHit rayH;
@@ -58,7 +58,7 @@ public class Script_Ground : MonoBehaviour {
 				Houses.Add(tmp);
 				tmp.position = rayH.point - Vector3.up*1f;
 				tmp.RotateAround(tmp.position,Vector3.up,90f);
-				bob=true;
+				housePlaced=true;
 				// Both characters start beside the first house, 1 unit apart on either side of its
 				// forward axis.
 				Perso1.position = tmp.position+tmp.right*-1.2f+tmp.forward*1f+tmp.up*1.5f;
@@ -115,7 +115,7 @@ public class Script_Ground : MonoBehaviour {
 		{
 			Transform tmp = (Transform)Instantiate(GroundBump);
 			Vector3 pos = new Vector3(Random.Range(-5000f,5000f),0f,Random.Range(-5000f,5000f));
-			tmp.transform.position = pos;
+			tmp.position = pos;
 			if(Random.Range(0,4)==0)
 			{
 				tmp.GetComponent<Script_GroundBump>().Flat=true;
@@ -137,7 +137,7 @@ public class Script_Ground : MonoBehaviour {
 				Houses[Houses.Count-1].parent = transform;
 
 				Transform tmpAnge = (Transform)Instantiate(Ange);
-				tmpAnge.position = Houses[Houses.Count-1].position + new Vector3(0,2,0)*1f;
+				tmpAnge.position = Houses[Houses.Count-1].position + new Vector3(0,2,0);
 				tmpAnge.rotation = Houses[Houses.Count-1].rotation;
 				tmpAnge.Rotate(Vector3.up,-80);
 
@@ -162,8 +162,8 @@ public class Script_Ground : MonoBehaviour {
 				for(int i2 = 0;i2<30;i2++)
 				{
 					Transform tmp = (Transform)Instantiate(Rock);
-					tmp.transform.position = pos+new Vector3(Random.Range(-400f,400f),0f,Random.Range(-400f,400f));
-					Ray ray = new Ray(tmp.transform.position+Vector3.up*1000,-Vector3.up);
+					tmp.position = pos+new Vector3(Random.Range(-400f,400f),0f,Random.Range(-400f,400f));
+					Ray ray = new Ray(tmp.position+Vector3.up*1000,-Vector3.up);
 					RaycastHit rayH;
 					if(Physics.Raycast(ray,out rayH,2000))
 					{

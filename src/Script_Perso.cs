@@ -166,10 +166,10 @@ public class Script_Perso : MonoBehaviour
 		        Screen.lockCursor = true;
 		        Vector2 currentMousePos = new Vector2 (Input.GetAxisRaw("Mouse X"), Input.GetAxisRaw("Mouse Y"));
 				
-				Vector2 mouseAnal = Vector2.zero;
+				Vector2 mouseAnalog = Vector2.zero;
 				// Raw mouse delta is scaled down by 12 to land near stick range.
-				mouseAnal.x = currentMousePos.x / 12f;
-				mouseAnal.y = -currentMousePos.y / 12f;
+				mouseAnalog.x = currentMousePos.x / 12f;
+				mouseAnalog.y = -currentMousePos.y / 12f;
 				
 				if (Input.GetKey (KeyCode.Q) || Input.GetKey (KeyCode.A))
 				{
@@ -203,12 +203,12 @@ public class Script_Perso : MonoBehaviour
 				float xInput = rotateAnalog.x;
 				// Whichever of stick or mouse moved more on each axis drives the camera, so
 				// neither cancels the other.
-				if (Mathf.Abs (mouseAnal.x) > Mathf.Abs (rotateAnalog.x))
-					xInput = mouseAnal.x;
+				if (Mathf.Abs (mouseAnalog.x) > Mathf.Abs (rotateAnalog.x))
+					xInput = mouseAnalog.x;
 				
 				float yInput = rotateAnalog.y;
-				if (Mathf.Abs (mouseAnal.y) > Mathf.Abs (rotateAnalog.y))
-					yInput = mouseAnal.y;
+				if (Mathf.Abs (mouseAnalog.y) > Mathf.Abs (rotateAnalog.y))
+					yInput = mouseAnalog.y;
 				
 		        XAxis_Cam = xInput;
 		        YAxis_Cam = yInput;
@@ -316,7 +316,7 @@ public class Script_Perso : MonoBehaviour
 						{
 							if (!anim.IsPlaying ("Anim_Walk"))
 								anim.CrossFade ("Anim_Walk", 0.1f);
-							anim.animation ["Anim_Walk"].speed = 1 + WalkSpeed.Evaluate (MoveVector.magnitude);
+							anim ["Anim_Walk"].speed = 1 + WalkSpeed.Evaluate (MoveVector.magnitude);
 						}
 						else
 						{

@@ -72,22 +72,22 @@ public class Script_Voiture : MonoBehaviour
             {
                 Ray Raydown = new Ray(ParticlesVoitures[i].transform.position, -Vector3.up);
                 RaycastHit hitdown;
-                bool test = false;
+                bool touchesGround = false;
                 // A one-unit ray down from each emitter counts that wheel as touching ground.
                 if (Physics.Raycast(Raydown, out hitdown, 1))
                 {
-                    test = true;
+                    touchesGround = true;
                 }
                 // Dust only while touching ground and faster than 10 units per second.
-                if ((rigidbody.velocity.magnitude > 10) && test != false)
+                if ((rigidbody.velocity.magnitude > 10) && touchesGround)
                 {
-                    ParticlesVoitures[i].particleSystem.enableEmission = true;
+                    ParticlesVoitures[i].enableEmission = true;
                 }
                 else
                 {
-                    ParticlesVoitures[i].particleSystem.enableEmission = false;
+                    ParticlesVoitures[i].enableEmission = false;
                 }
-                if (test)
+                if (touchesGround)
                     Grounded = true;
             }
         }
@@ -146,10 +146,10 @@ public class Script_Voiture : MonoBehaviour
         }
     }
 
-    public void OnCollisionEnter(Collision lol)
+    public void OnCollisionEnter(Collision collision)
     {
         // Impact sound only above a relative speed of 4 with either Perso within 40 units.
-        if (lol.relativeVelocity.magnitude > 4f)
+        if (collision.relativeVelocity.magnitude > 4f)
         {
             if (Mathf.Min(Vector3.Magnitude(Perso1.transform.position - transform.position), Vector3.Magnitude(Perso2.transform.position - transform.position)) < 40f)
                 Sound.Manager.ImpactCar.Play(Vector3.zero);

@@ -11,14 +11,14 @@ public class Script_VoitureEditor : MonoBehaviour {
         {
             for (int i = 0; i < GetComponent<Script_Voiture>().SeatsPos.Length; i++)
             {
-                Vector3 temp4 = transform.TransformPoint(GetComponent<Script_Voiture>().SeatsPos[i]);
+                Vector3 seatPos = transform.TransformPoint(GetComponent<Script_Voiture>().SeatsPos[i]);
 
-                Color temp5 = Color.yellow;
+                Color crossColor = Color.yellow;
                 if (i == 0)
-                    temp5 = Color.red;
-                Debug.DrawLine(temp4 + transform.forward, temp4 - transform.forward, temp5);
-                Debug.DrawLine(temp4 + transform.up, temp4 - transform.up, temp5);
-                Debug.DrawLine(temp4 + transform.right, temp4 - transform.right, temp5);
+                    crossColor = Color.red;
+                Debug.DrawLine(seatPos + transform.forward, seatPos - transform.forward, crossColor);
+                Debug.DrawLine(seatPos + transform.up, seatPos - transform.up, crossColor);
+                Debug.DrawLine(seatPos + transform.right, seatPos - transform.right, crossColor);
             }
         }
 	}

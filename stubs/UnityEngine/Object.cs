@@ -177,8 +177,6 @@ namespace UnityEngine
 		public Renderer renderer { get { return GetComponent<Renderer> (); } }
 		public AudioSource audio { get { return GetComponent<AudioSource> (); } }
 		public Collider collider { get { return GetComponent<Collider> (); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem> (); } }
-		public Animation animation { get { return GetComponent<Animation> (); } }
 	}
 
 	public class Behaviour : Component {}
