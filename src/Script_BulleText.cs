@@ -128,19 +128,19 @@ public class Script_BulleText : MonoBehaviour
         {
             P1.GetComponent<Script_Perso>().Talking = true;
             // Aim point sits 70% of the way toward the text centre and 30% toward the player.
-            P1.GetComponent<Script_Perso>().TalkLookAt = ((transform.GetChild(0) as Transform).GetComponent<TextMesh>()).renderer.bounds.center * 0.7f + P1.transform.position * 0.3f;
+            P1.GetComponent<Script_Perso>().TalkLookAt = transform.GetChild(0).GetComponent<TextMesh>().renderer.bounds.center * 0.7f + P1.transform.position * 0.3f;
             // Camera position is halfway between a point behind the bubble, pushed back further
             // for wider text, and one unit above the player.
-            P1.GetComponent<Script_Perso>().TalkLookFrom = (transform.position - transform.forward * (8.0f + ((transform.GetChild(0) as Transform).GetComponent<TextMesh>()).renderer.bounds.extents.magnitude)) * 0.5f + 
-                                                           (P1.transform.position + Vector3.up * 1) * 0.5f;
+            P1.GetComponent<Script_Perso>().TalkLookFrom = (transform.position - transform.forward * (8.0f + transform.GetChild(0).GetComponent<TextMesh>().renderer.bounds.extents.magnitude)) * 0.5f + 
+                                                           (P1.transform.position + Vector3.up) * 0.5f;
         }
         if (Vector3.Distance(P2.transform.position, myNPC.transform.position) < distanceActivation &&
             !P2.GetComponent<Script_Perso>().Talking)
         {
             P2.GetComponent<Script_Perso>().Talking = true;
-            P2.GetComponent<Script_Perso>().TalkLookAt = ((transform.GetChild(0) as Transform).GetComponent<TextMesh>()).renderer.bounds.center * 0.7f + P2.transform.position * 0.3f;
-            P2.GetComponent<Script_Perso>().TalkLookFrom = (transform.position - transform.forward * (8.0f + ((transform.GetChild(0) as Transform).GetComponent<TextMesh>()).renderer.bounds.extents.magnitude)) * 0.5f +
-                                                           (P2.transform.position + Vector3.up * 1) * 0.5f;
+            P2.GetComponent<Script_Perso>().TalkLookAt = transform.GetChild(0).GetComponent<TextMesh>().renderer.bounds.center * 0.7f + P2.transform.position * 0.3f;
+            P2.GetComponent<Script_Perso>().TalkLookFrom = (transform.position - transform.forward * (8.0f + transform.GetChild(0).GetComponent<TextMesh>().renderer.bounds.extents.magnitude)) * 0.5f +
+                                                           (P2.transform.position + Vector3.up) * 0.5f;
         }
 
         // These blocks keep Talking true even after the player walks away, so nothing here ever
@@ -347,7 +347,7 @@ public class Script_BulleText : MonoBehaviour
         // The second mesh sits slightly behind and to the right, which makes it read as a shadow
         // of the first.
         textMesh2.transform.localPosition += (threeDTextMeshPosition - textMesh2.transform.localPosition) / 10.0f 
-                                             + Vector3.forward * (0.05f) + Vector3.right * (0.1f);
+                                             + Vector3.forward * 0.05f + Vector3.right * 0.1f;
     }
 
     private float   Ramp(float min, float max, float val)

@@ -361,7 +361,7 @@ public class Script_Controller : MonoBehaviour
                 // Higher MaxLife grows faster: with MaxLife 2, growth takes half a second.
                 Life[i] = Mathf.Min(1.0f, Life[i] + Time.deltaTime * MaxLife[i]);
                 float   fi = PlantePopCurve.Evaluate(Life[i]);
-                PopGrass[i].GetChild(0).localScale = new Vector3(1 - fi, 1.0f + fi, 1 - fi) * 1.0f;
+                PopGrass[i].GetChild(0).localScale = new Vector3(1 - fi, 1.0f + fi, 1 - fi);
             }
             else if (Life[i] == 1.0f)
             {
@@ -389,7 +389,7 @@ public class Script_Controller : MonoBehaviour
                 {
                     Life[i] = Mathf.Min(2.0f, Life[i] + Time.deltaTime * MaxLife[i]);
                     float   fi = PlanteDieCurve.Evaluate(Life[i] - 1.0f);
-                    PopGrass[i].GetChild(0).localScale = new Vector3(1 + fi, 1.0f - fi, 1 + fi) * 1.0f;
+                    PopGrass[i].GetChild(0).localScale = new Vector3(1 + fi, 1.0f - fi, 1 + fi);
                 }
                 else
                 {

@@ -96,9 +96,6 @@ public class Script_Eclair : MonoBehaviour {
 
 			bool STRIKE = false;
 
-			var perso1 = GameObject.Find("Perso1").transform.position;
-			var perso2 = GameObject.Find("Perso2").transform.position;
-
 			// With both characters within 40 units, shelter is not checked in this branch; each is
 			// picked with equal odds and struck nine times in ten.
 			if(Vector3.Distance(newPoint,
@@ -169,7 +166,7 @@ public class Script_Eclair : MonoBehaviour {
 					// exactly 40 units from its centre.
 					foreach(var h in Script_Ground.instance.Houses)
 					{
-						if(Vector3.Distance(h.position,newPoint) < 40f) newPoint = h.transform.position + Vector3.Normalize(newPoint-h.position)*40f;
+						if(Vector3.Distance(h.position,newPoint) < 40f) newPoint = h.position + Vector3.Normalize(newPoint-h.position)*40f;
 					}
 
 					listePointsPrincipaux.Add(newPoint);

@@ -80,7 +80,7 @@ public class Script_MusicManager : MonoBehaviour {
 
 		// Moves 1/100 of the way to the target each frame, so the smoothing speed depends on frame
 		// rate.
-		currentVitWalk += (vit-currentVitWalk)/(100-0);
+		currentVitWalk += (vit-currentVitWalk)/100;
 		volumes[1] = currentVitWalk;
 	}
 
@@ -134,7 +134,7 @@ public class Script_MusicManager : MonoBehaviour {
 		}
 
 
-		currentVitCar += (vitinside-currentVitCar)/(100-0);
+		currentVitCar += (vitinside-currentVitCar)/100;
 		volumes[2] = currentVitCar;
 
 	}

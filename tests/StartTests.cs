@@ -6,7 +6,7 @@ using Xunit;
 
 [assembly: CollectionBehavior (DisableTestParallelization = true)]
 
-// The start's jobs: the title screen, split screen, day cycle, world generation and quitting.
+// The start: the title screen, split screen, day cycle, world generation and quitting.
 public class StartTests
 {
 	static Script_Controller C { get { return Script_Controller.Instance; } }
